@@ -23,6 +23,9 @@ public class Core : ItemDataManager.ItemData
     
     private BookData Data = null!;
 
+    /// <summary>The template this book was last filled from; the reader takes its fonts.</summary>
+    public Template? Template { get; private set; }
+
     /// <summary>
     /// Copies another book's data, always marked read-only whatever the source said. Pages go into
     /// a new dictionary, so later edits to one book do not reach the other. The call does nothing
@@ -92,7 +95,7 @@ public class Core : ItemDataManager.ItemData
         Save();
     }
 
-    public void Init(int maxPages, bool isMagic)
+    public void Init(int maxPages, bool isMagic = false)
     {
         Data = new BookData
         {
@@ -191,6 +194,7 @@ public class Core : ItemDataManager.ItemData
             CannotEdit = template.ReadOnly,
             Pages = new Dictionary<int, string>(template.Pages)
         };
+        Template = template;
         Save();
     }
 }

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ReadMe.Core;
 using Config = ReadMe.Registration.Config;
-using MessageHud = global::MessageHud;
 
 namespace ReadMe.Patches;
 
@@ -77,7 +76,7 @@ public static class PlayerSpawn
             // book does not bring a new one.
             if (!hasGuideBook && !hasReceivedGuide)
             {
-                if (guideBookDistribution == Config.GuideBookDistribution.Always || 
+                if (guideBookDistribution == Config.GuideBookDistribution.Everyone || 
                     (guideBookDistribution == Config.GuideBookDistribution.Admin && isAdmin))
                 {
                     MarkPlayerReceivedGuideBook(playerIDString);
@@ -125,7 +124,7 @@ public static class PlayerSpawn
 
             if (!hasExampleBook && !hasReceivedExample)
             {
-                if (exampleBookDistribution == Config.GuideBookDistribution.Always || 
+                if (exampleBookDistribution == Config.GuideBookDistribution.Everyone || 
                     (exampleBookDistribution == Config.GuideBookDistribution.Admin && isAdmin))
                 {
                     MarkPlayerReceivedGuideBook(playerIDString + "_example_book");

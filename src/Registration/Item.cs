@@ -108,6 +108,7 @@ public static class Item
         OccultBook2I = new(bundleName, "rm_booki_occult_2");
         OccultBook2I.Name.English("Occult Book 2");
         OccultBook2I.Description.English("A book with occult knowledge");
+        OccultBook2I.Crafting.Add(ItemManager.CraftingTable.Workbench, 1);
         OccultBook2I.RequiredItems.Add("FineWood", 1);
         OccultBook2I.RequiredItems.Add("DeerHide", 1);
         OccultBook2I.RequiredItems.Add("Resin", 1);
