@@ -15,8 +15,10 @@ public class SyncedConfigEntry<T>(ConfigEntry<T> sourceConfig) : OwnConfigEntryB
     public override ConfigEntryBase BaseConfig => sourceConfig;
 }
 
-public class ConfigSync(string name)
+public class ConfigSync
 {
+    public ConfigSync(string name) { }
+
     public List<OwnConfigEntryBase> Entries { get; } = new();
 
     public SyncedConfigEntry<T> AddConfigEntry<T>(ConfigEntry<T> configEntry)
