@@ -10,11 +10,16 @@ using UnityEngine;
 namespace BepInEx
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public class BepInPlugin(string GUID, string Name, string Version) : Attribute
+    public class BepInPlugin : Attribute
     {
-        public string GUID { get; } = GUID;
-        public string Name { get; } = Name;
-        public string Version { get; } = Version;
+        public BepInPlugin(string GUID, string Name, string Version)
+        {
+            this.GUID = GUID;
+            this.Name = Name;
+        }
+
+        public string GUID { get; }
+        public string Name { get; }
     }
 
     public static class Paths
@@ -42,9 +47,7 @@ namespace BepInEx.Logging
     public class ManualLogSource(string sourceName)
     {
         private void Log(string level, object data) => Console.WriteLine($"[{level,-7}:{sourceName,10}] {data}");
-        public void LogInfo(object data) => Log("Info", data);
         public void LogWarning(object data) => Log("Warning", data);
-        public void LogError(object data) => Log("Error", data);
         public void LogDebug(object data) => Log("Debug", data);
     }
 }

@@ -6,10 +6,10 @@ using UnityEngine;
 
 namespace ItemManager;
 
-public enum CraftingTable { Inventory, Workbench }
+public enum CraftingTable { Workbench }
 
 [Flags]
-public enum Configurability { Disabled = 0, Recipe = 1, Stats = 2, Drop = 4, Trader = 8 }
+public enum Configurability { Recipe = 1, Drop = 4, Trader = 8 }
 
 public class LocalizeKey(Action<string> set)
 {

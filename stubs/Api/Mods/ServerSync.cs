@@ -6,13 +6,12 @@ namespace ServerSync;
 
 public abstract class OwnConfigEntryBase
 {
-    public abstract ConfigEntryBase BaseConfig { get; }
     public bool SynchronizedConfig = true;
 }
 
 public class SyncedConfigEntry<T>(ConfigEntry<T> sourceConfig) : OwnConfigEntryBase
 {
-    public override ConfigEntryBase BaseConfig => sourceConfig;
+    public ConfigEntry<T> SourceConfig { get; } = sourceConfig;
 }
 
 public class ConfigSync

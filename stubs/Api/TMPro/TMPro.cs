@@ -9,7 +9,7 @@ namespace TMPro;
 
 public class TMP_FontAsset : UnityEngine.Object { }
 
-public class TMP_Text : Behaviour
+public class TMP_Text : MonoBehaviour
 {
     public string text { get; set; } = "";
     public bool richText { get; set; }

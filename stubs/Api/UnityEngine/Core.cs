@@ -16,7 +16,7 @@ public struct Quaternion
     public static Quaternion identity => new();
 }
 
-public enum KeyCode { None, Escape, Tab, Return, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, LeftShift, LeftControl }
+public enum KeyCode { Escape, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, LeftShift, LeftControl }
 
 /// <summary>Keys pressed for one frame, and keys held until released; the host sets both.</summary>
 public static class Input
@@ -55,7 +55,7 @@ public static class Cursor
     public static bool visible { get; set; } = true;
 }
 
-public class AudioSource : Behaviour
+public class AudioSource : Component
 {
     public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 }

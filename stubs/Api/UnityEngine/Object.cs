@@ -160,12 +160,7 @@ public class Transform : Component
         path.Split('/').Aggregate(this, (t, part) => t?.children.FirstOrDefault(c => c.gameObject.name == part));
 }
 
-public class Behaviour : Component
-{
-    public bool enabled { get; set; } = true;
-}
-
-public class MonoBehaviour : Behaviour
+public class MonoBehaviour : Component
 {
     public void StartCoroutine(IEnumerator routine) => PlayerLoop.Start(routine);
 }
@@ -199,7 +194,7 @@ public static class PlayerLoop
         foreach (GameObject go in GameObject.Scene.ToArray())
             if (go.activeInHierarchy)
                 foreach (Component c in go.components.ToArray())
-                    if (c is not Behaviour { enabled: false }) Call(c, "Update");
+                    Call(c, "Update");
         foreach (IEnumerator routine in Routines.ToArray())
             if (!routine.MoveNext()) Routines.Remove(routine);
         Input.EndFrame();

@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 {
     public class Selectable : MonoBehaviour { }
 
-    public class Text : Behaviour
+    public class Text : MonoBehaviour
     {
         public string text { get; set; } = "";
     }
@@ -52,7 +52,7 @@ namespace UnityEngine.UI
         private string original = "";
         public string text { get; set; } = "";
         public bool readOnly { get; set; }
-        public bool isFocused { get; private set; }
+        private bool isFocused;
         public UnityEvent<string> onEndEdit { get; } = new();
         protected abstract ref bool WasCanceled { get; }
 
