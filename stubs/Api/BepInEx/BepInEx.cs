@@ -140,7 +140,7 @@ namespace BepInEx.Configuration
             foreach (var section in saved.Keys.GroupBy(k => k.Section).OrderBy(g => g.Key, StringComparer.Ordinal))
             {
                 text.Append($"[{section.Key}]\n\n");
-                foreach (var key in section)
+                foreach (var key in section.OrderBy(k => k.Key, StringComparer.Ordinal))
                 {
                     string description = entries.FirstOrDefault(e => (e.Section, e.Key) == key)?.Description.Description;
                     if (!string.IsNullOrEmpty(description)) text.Append($"## {description}\n");
