@@ -97,8 +97,9 @@ public static class Host
     {
         for (int i = 0; i < frames || (PlayerLoop.Waiting && i < 10000); i++) PlayerLoop.RunFrame();
         GameObject? ui = GameObject.Scene.Find(g => g.name == "BookUI(Clone)");
+        TMP_InputField? name = Find<TMP_InputField>("BookName");
         string shown = ui == null || !ui.activeSelf ? "[reader] closed" : string.Join("\n",
-            $"[reader] {Find<TMP_InputField>("BookName")!.text} (read-only: {Find<TMP_InputField>("BookName")!.readOnly}, title size {Find<TMP_InputField>("BookName")!.textComponent.fontSize}, body size {Find<TMP_InputField>("TextLeft")!.textComponent.fontSize}, cursor {Cursor.lockState})",
+            $"[reader] {name!.text} (read-only: {name.readOnly}, title size {name.textComponent.fontSize}, body size {Find<TMP_InputField>("TextLeft")!.textComponent.fontSize}, cursor {Cursor.lockState})",
             $"[reader] page {Find<TMP_Text>("PageLeftText")!.text}: {Find<TMP_InputField>("TextLeft")!.text}",
             $"[reader] page {Find<TMP_Text>("PageRightText")!.text}: {Find<TMP_InputField>("TextRight")!.text}");
         if (shown != reader && (reader != "" || ui is { activeSelf: true })) Console.WriteLine(shown);
