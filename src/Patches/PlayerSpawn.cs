@@ -64,7 +64,7 @@ public static class PlayerSpawn
             {
                 if (ZNet.instance != null)
                 {
-                    isAdmin = ZNet.instance.IsAdmin(playerName);
+                    isAdmin = ZNet.instance.LocalPlayerIsAdminOrHost();
                 }
             }
             catch (System.Exception ex)
@@ -168,8 +168,12 @@ public static class PlayerSpawn
                     }
                     else if (item.m_dropPrefab != null && item.m_dropPrefab.name == "rm_booki_example_book")
                     {
-                        Templates.CreateBookFromTemplate("example_book", item);
-                        break;
+                        if (string.IsNullOrEmpty(item.Data().Get<Core.Core>()?.GetBookName()) || 
+                            item.Data().Get<Core.Core>()?.GetBookName() == "Untitled Book")
+                        {
+                            Templates.CreateBookFromTemplate("example_book", item);
+                            break;
+                        }
                     }
                 }
             }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using BepInEx;
 using HarmonyLib;
 using JetBrains.Annotations;
@@ -33,7 +35,7 @@ public static class Templates
         {
             if (ZNet.instance != null)
             {
-                isAdmin = ZNet.instance.IsAdmin(player.GetPlayerName());
+                isAdmin = ZNet.instance.LocalPlayerIsAdminOrHost();
             }
         }
         catch (Exception ex)
@@ -124,6 +126,8 @@ public static class Templates
         // Save runs before the display name changes, so the stored data and the item label are
         // updated in this order on every successful call.
         bookComponent.Save();
+        // The item gets its own copy of the shared data, so only this book takes the title.
+        itemData.m_shared = (ItemDrop.ItemData.SharedData)AccessTools.Method(typeof(object), "MemberwiseClone").Invoke(itemData.m_shared, null);
         itemData.m_shared.m_name = template.Title;
     }
 
@@ -250,10 +254,13 @@ public static class Templates
         private static void Postfix(Terminal __instance)
         {
             // In the console args, index 0 is the command word, so fewer than three entries means
-            // a book or template name is missing.
+            // a book or template name is missing. The game splits on spaces, so a quoted name is
+            // taken whole from the full line.
             new Terminal.ConsoleCommand("book_template", "<book_name> <template_name> - Apply a template to a book", args =>
             {
-                if (args.Length < 3)
+                string[] parts = Regex.Matches(args.FullLine, "\"([^\"]*)\"|\\S+").Cast<Match>()
+                    .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+                if (parts.Length < 3)
                 {
                     args.Context.AddString("Usage: book_template <book_name> <template_name>");
                     args.Context.AddString("Example: book_template \"My Journal\" Template1");
@@ -262,8 +269,8 @@ public static class Templates
                     return;
                 }
                 
-                string bookName = args[1];
-                string templateName = args[2];
+                string bookName = parts[1];
+                string templateName = parts[2];
                 
                 ItemDrop.ItemData book = FindBookByName(bookName);
                 if (book == null)

@@ -36,7 +36,7 @@ public static class Host
         workbench.GetComponent<CraftingStation>().m_name = "Workbench";
         Awake<ZNetScene>(scene => scene.m_prefabs.AddRange([.. items, workbench, Asset("itemstand", typeof(ItemStand))]));
         Awake<ObjectDB>(db => db.m_items.AddRange(items));
-        Awake<ZNet>(net => net.m_adminList.AddRange(admin ? [playerName] : []));
+        Awake<ZNet>(net => net.m_adminList.AddRange(admin ? [playerId.ToString()] : []));
         new GameObject("_AudioMan", typeof(AudioMan));
         new GameObject("Hud", typeof(MessageHud));
         new GameObject("Inventory", typeof(InventoryGui));

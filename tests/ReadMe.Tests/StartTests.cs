@@ -80,13 +80,19 @@ public class StartTests
         Player.OnSpawned();
         Assert.DoesNotContain("You received", World.Run("wait 0"));
 
-        Config.ExampleBookDistributions.Value = Config.GuideBookDistribution.Everyone;
+        // The admin list holds platform ids.
+        ZNet.instance.m_adminList.Add("42");
         Player.OnSpawned();
         string output = World.Run("wait 0");
-        Config.ExampleBookDistributions.Value = Config.GuideBookDistribution.Admin;
+        ZNet.instance.m_adminList.Clear();
         Assert.Contains("You received the Example Book!", output);
         Assert.DoesNotContain("Guide Book", output);
         Assert.Equal("An example book.\n", World.Book(0).GetTextForPage(1));
+        // What the player wrote in it stays through the next spawn.
+        World.Book(0).SetTextForPage(1, "Mine");
+        Player.OnSpawned();
+        World.Run("wait 0");
+        Assert.Equal("Mine", World.Book(0).GetTextForPage(1));
         Assert.True(File.Exists(Path.Combine(World.BepInEx, "config", "WelriDor", "ReadMe", "PlayerFlags", "42_example_book_guide_received.flag")));
     }
 }

@@ -31,6 +31,7 @@ public class TemplateTests
         Assert.Contains("[reader] My Journal (read-only: False, title size 30, body size 12", output);
         Assert.Contains("[reader] page 1: Day one\n[reader] page 2: Day two", output);
         Assert.Equal(4, World.Book(0).GetMaxPages());
+        Assert.Contains("1: Occult Book 3 x1", World.Run("spawn rm_booki_occult_3", "items"));
     }
 
     [Fact]
@@ -53,7 +54,7 @@ public class TemplateTests
         Config.BookAdminOnly.Value = true;
         World.Run("spawn rm_booki_occult_3");
         Assert.Contains("[message] - Title: Untitled Book", World.Run("book_template \"Untitled Book\" Journal"));
-        ZNet.instance.m_adminList.Add("Tester");
+        ZNet.instance.m_adminList.Add("42");
         Assert.Contains("[message] - Title: Untitled Book", World.Run("book_template \"Untitled Book\" Journal"));
         string output = World.Run("debugmode", "book_template \"Untitled Book\" Journal", "debugmode");
         ZNet.instance.m_adminList.Clear();

@@ -92,13 +92,14 @@ public class ZNetScene : MonoBehaviour
 public class ZNet : MonoBehaviour
 {
     public static ZNet instance;
+    /// <summary>Platform user ids; here the local user's is the player's id.</summary>
     public List<string> m_adminList = new();
 
     public void Awake() => instance = this;
-    public bool IsAdmin(string hostName) => m_adminList.Contains(hostName);
+    public bool LocalPlayerIsAdminOrHost() => m_adminList.Contains(Player.m_localPlayer.GetPlayerID().ToString());
 }
 
-/// <summary>The console: commands by their first word, arguments split on spaces or in quotes.</summary>
+/// <summary>The console: commands by their first word, arguments split on spaces.</summary>
 public class Terminal : MonoBehaviour
 {
     public delegate void ConsoleEvent(ConsoleEventArgs args);
@@ -132,15 +133,14 @@ public class Terminal : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool TryRunCommand(string text, bool silentFail = false, bool skipAllowedCheck = false)
     {
-        string[] args = Regex.Matches(text.TrimStart('/'), "\"([^\"]*)\"|\\S+")
-            .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+        string[] args = text.TrimStart('/').Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (args.Length == 0) return false;
         if (!commands.TryGetValue(args[0], out ConsoleCommand command))
         {
             if (!silentFail) AddString("Unknown command " + args[0]);
             return false;
         }
-        command.action(new ConsoleEventArgs(args, this));
+        command.action(new ConsoleEventArgs(text, args, this));
         return true;
     }
 
@@ -157,8 +157,9 @@ public class Terminal : MonoBehaviour
         }
     }
 
-    public class ConsoleEventArgs(string[] args, Terminal context)
+    public class ConsoleEventArgs(string line, string[] args, Terminal context)
     {
+        public string FullLine { get; } = line;
         public string[] Args { get; } = args;
         public Terminal Context { get; } = context;
         public int Length => Args.Length;
