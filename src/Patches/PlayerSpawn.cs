@@ -39,7 +39,6 @@ public static class PlayerSpawn
         {
             long playerID = __instance.GetPlayerID();
             string playerIDString = playerID.ToString();
-            string playerName = __instance.GetPlayerName();
             
             bool hasReceivedGuide = HasPlayerReceivedGuideBook(playerIDString);
             bool hasGuideBook = false;

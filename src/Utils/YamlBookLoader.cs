@@ -18,7 +18,7 @@ public static class YamlBookLoader
     private const string ShippedPrefix = "ReadMe.assets.Books.";
     private static readonly Dictionary<string, Template> BookTemplates = new();
 
-    public static string BooksPath => Path.Combine(Paths.ConfigPath, "ReadMe", "Books");
+    private static string BooksPath => Path.Combine(Paths.ConfigPath, "ReadMe", "Books");
 
     public static void Initialize()
     {

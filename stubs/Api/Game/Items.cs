@@ -101,7 +101,6 @@ public class Recipe : ScriptableObject
     public ItemDrop m_item;
     public Piece.Requirement[] m_resources = [];
     public CraftingStation m_craftingStation;
-    public int m_minStationLevel = 1;
 }
 
 public class Piece : MonoBehaviour

@@ -54,7 +54,6 @@ public class Player : Humanoid
     }
 
     public long GetPlayerID() => m_playerID;
-    public string GetPlayerName() => m_playerName;
     public override GameObject GetHoverObject() => m_hovering;
     public bool ToggleDebugMode() => m_debugMode = !m_debugMode;
 

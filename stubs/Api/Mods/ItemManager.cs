@@ -18,8 +18,8 @@ public class LocalizeKey(Action<string> set)
 
 public class CraftingStationList
 {
-    internal readonly List<(CraftingTable Table, int Level)> Stations = new();
-    public void Add(CraftingTable table, int level) => Stations.Add((table, level));
+    internal readonly List<CraftingTable> Stations = new();
+    public void Add(CraftingTable table, int level) => Stations.Add(table);
 }
 
 public class RequiredResourceList
@@ -95,14 +95,13 @@ public static class PrefabManager
         foreach (Item item in Item.Registered)
         {
             __instance.m_items.Add(item.Prefab);
-            foreach (var (table, level) in item.Crafting.Stations)
+            foreach (CraftingTable table in item.Crafting.Stations)
             {
                 __instance.m_recipes.Add(new Recipe
                 {
                     name = "Recipe_" + item.Prefab.name,
                     m_item = item.Prefab.GetComponent<ItemDrop>(),
                     m_craftingStation = Station(table.ToString()),
-                    m_minStationLevel = level,
                     m_resources = item.RequiredItems.Requirements.Select(r => Requirement(__instance, r.Item, r.Amount, true)).ToArray(),
                 });
             }

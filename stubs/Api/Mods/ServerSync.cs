@@ -1,5 +1,5 @@
-// Stand-in for the ServerSync library: keeps the entries it is given with their sync flag. The
-// sync itself needs the game's server, which is not rebuilt.
+// Stand-in for the ServerSync library: keeps a synced entry, with its sync flag, for each entry it
+// is given. The sync itself needs the game's server, which is not rebuilt.
 using BepInEx.Configuration;
 
 namespace ServerSync;
@@ -9,21 +9,18 @@ public abstract class OwnConfigEntryBase
     public bool SynchronizedConfig = true;
 }
 
-public class SyncedConfigEntry<T>(ConfigEntry<T> sourceConfig) : OwnConfigEntryBase
-{
-    public ConfigEntry<T> SourceConfig { get; } = sourceConfig;
-}
+public class SyncedConfigEntry<T> : OwnConfigEntryBase { }
 
 public class ConfigSync
 {
     public ConfigSync(string name) { }
 
-    public List<OwnConfigEntryBase> Entries { get; } = new();
+    private readonly List<OwnConfigEntryBase> entries = new();
 
     public SyncedConfigEntry<T> AddConfigEntry<T>(ConfigEntry<T> configEntry)
     {
-        var synced = new SyncedConfigEntry<T>(configEntry);
-        Entries.Add(synced);
+        var synced = new SyncedConfigEntry<T>();
+        entries.Add(synced);
         return synced;
     }
 }
